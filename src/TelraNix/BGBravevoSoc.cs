@@ -117,9 +117,7 @@ namespace TelraNix
 					}
 					else
 					{
-						// The last array element is never compared, because the loop stops at
-						// Length - 1.
-						for (int j = 0; j < fromGiros.Length - 1; j++)
+						for (int j = 0; j < fromGiros.Length; j++)
 						{
 							if (fromGiro == fromGiros[j])
 							{
@@ -799,7 +797,7 @@ namespace TelraNix
             Payment payment = new Payment();
             payment.PaymentNr = FormatPaymentNr(lines[startIndex].Substring(6, 6));
             payment.Giro = FormatGiro(lines[startIndex].Substring(12, 16));
-            payment.Amount = FormatAmount(lines[startIndex + 1].Substring(37, 12));
+            payment.Amount = FormatAmount((lines[startIndex + 1].StartsWith("14") ? "" : "-") + lines[startIndex + 1].Substring(37, 12));
 
             payment.Date = GetDate(lines, startIndex + 1);
 

@@ -116,7 +116,7 @@ namespace TelraNix
                                         }
                                         break;
                                     case 10:
-                                        if (file.Name.ToLower().Substring(0, 7) == "faktura")
+                                        if (file.Name.Length > 6 && file.Name.ToLower().Substring(0, 7) == "faktura")
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, string.Empty);
@@ -201,7 +201,7 @@ namespace TelraNix
                                         }
                                         break;
                                     case 39:
-                                        if (file.Name.ToLower().Substring(0, 7) == "faktura")
+                                        if (file.Name.Length > 6 && file.Name.ToLower().Substring(0, 7) == "faktura")
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, string.Empty);//Faktura
@@ -286,29 +286,29 @@ namespace TelraNix
                                             }
                                         break;
                                     case 55:
-                                        if (file.Name.ToLower().Substring(0, 7) == "be_bgi_")
+                                        if (file.Name.Length > 6 && file.Name.ToLower().Substring(0, 7) == "be_bgi_")
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, string.Empty);
                                         }
                                         break;
                                     case 58:
-                                        if (file.Name.ToLower().Substring(0, 4) == "bgfk")
+                                        if (file.Name.Length > 3 && file.Name.ToLower().Substring(0, 4) == "bgfk")
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, string.Empty);
                                         }
-                                        if (file.Name.ToLower().Substring(0, 4) == "bgbk")
+                                        if (file.Name.Length > 3 && file.Name.ToLower().Substring(0, 4) == "bgbk")
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, "keybk");
                                         }
-                                        if (file.Name.ToLower().Substring(0, 4) == "bgak")
+                                        if (file.Name.Length > 3 && file.Name.ToLower().Substring(0, 4) == "bgak")
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, "keyak");
                                         }
-                                        if (file.Name.ToLower().Substring(0, 4) == "bgdk")
+                                        if (file.Name.Length > 3 && file.Name.ToLower().Substring(0, 4) == "bgdk")
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, "keydk");
@@ -322,7 +322,7 @@ namespace TelraNix
                                         }
                                         break;
                                     case 60:
-                                        if (file.Name.ToLower().Substring(0, 4) == "bgdk")
+                                        if (file.Name.Length > 3 && file.Name.ToLower().Substring(0, 4) == "bgdk")
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, string.Empty);//Faktura
@@ -361,48 +361,48 @@ namespace TelraNix
                                         }
                                         break;
                                     case 75:
-                                        if (file.Name.ToLower().Substring(0, 7) == "pg10a10")//Ekonomi Fakturor
+                                        if (file.Name.Length > 6 && file.Name.ToLower().Substring(0, 7) == "pg10a10")//Ekonomi Fakturor
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, "key10");
                                         }
                                         
-                                        if (file.Name.ToLower().Substring(0, 7) == "bg30a30")//Fel penning - Lärobinas avier
+                                        if (file.Name.Length > 6 && file.Name.ToLower().Substring(0, 7) == "bg30a30")//Fel penning - Lärobinas avier
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, "key30");
                                         }
-                                        if (file.Name.ToLower().Substring(0, 7) == "bg31a31")//Fel penning - Särskolan avier
+                                        if (file.Name.Length > 6 && file.Name.ToLower().Substring(0, 7) == "bg31a31")//Fel penning - Särskolan avier
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, "key30");
                                         }
-                                        if (file.Name.ToLower().Substring(0, 7) == "bg32a32")//Fel penning - förskolans avier
+                                        if (file.Name.Length > 6 && file.Name.ToLower().Substring(0, 7) == "bg32a32")//Fel penning - förskolans avier
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, "key30");
                                         }
-                                        if (file.Name.ToLower().Substring(0, 7) == "bg33a33")//Fel penning - förskoleklassens avier
+                                        if (file.Name.Length > 6 && file.Name.ToLower().Substring(0, 7) == "bg33a33")//Fel penning - förskoleklassens avier
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, "key30");
                                         }
-                                        if (file.Name.ToLower().Substring(0, 7) == "bg34a34")//Fel penning - Skola o fritids avier
+                                        if (file.Name.Length > 6 && file.Name.ToLower().Substring(0, 7) == "bg34a34")//Fel penning - Skola o fritids avier
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, "key30");
                                         }
-                                        if (file.Name.ToLower().Substring(0, 7) == "bg35a35")//Fel penning - skolbarnomsorgens avier
+                                        if (file.Name.Length > 6 && file.Name.ToLower().Substring(0, 7) == "bg35a35")//Fel penning - skolbarnomsorgens avier
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, "key30");
                                         }
-                                        if (file.Name.ToLower().Substring(0, 4) == "bg50")//Social avier
+                                        if (file.Name.Length > 3 && file.Name.ToLower().Substring(0, 4) == "bg50")//Social avier
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, "key50");
                                         }
-                                        if (file.Name.ToLower().Substring(0, 7) == "bg84a84" || file.Name.ToLower().Substring(0, 7) == "bg85a85" || file.Name.ToLower().Substring(0, 7) == "bg87a87" || file.Name.ToLower().Substring(0, 7) == "bg88a88")//Vård o omsorgs avier
+                                        if (file.Name.Length > 6 && (file.Name.ToLower().Substring(0, 7) == "bg84a84" || file.Name.ToLower().Substring(0, 7) == "bg85a85" || file.Name.ToLower().Substring(0, 7) == "bg87a87" || file.Name.ToLower().Substring(0, 7) == "bg88a88"))//Vård o omsorgs avier
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, "key80");
@@ -467,14 +467,14 @@ namespace TelraNix
                                         }
                                         break;
                                     case 88: //EzRent för Räddningstjänsten 
-                                        if (file.Name.ToLower().Substring(0, 4) == "ezrf") //Skickar ezrfp* och ezrfo*
+                                        if (file.Name.Length > 3 && file.Name.ToLower().Substring(0, 4) == "ezrf") //Skickar ezrfp* och ezrfo*
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, string.Empty); //Faktura
                                         }
                                         break;
                                     case 90: //EzRent för Räddningstjänsten - nu med backup
-                                        if (file.Name.ToLower().Substring(0, 5) == "ezrfb") //Skickar ezrfb*
+                                        if (file.Name.Length > 4 && file.Name.ToLower().Substring(0, 5) == "ezrfb") //Skickar ezrfb*
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, string.Empty); //Faktura
@@ -765,7 +765,7 @@ namespace TelraNix
                                             }
                                         break;
                                     case 366:
-                                        if (file.Name.ToLower().Substring(0, 4) == "pgah")
+                                        if (file.Name.Length > 3 && file.Name.ToLower().Substring(0, 4) == "pgah")
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, string.Empty); //Faktura
@@ -881,14 +881,14 @@ namespace TelraNix
                                         }
                                         break;
                                     case 614:
-                                        if(file.Name.ToLower().Substring(0,7) == "bgcdata")
+                                        if(file.Name.Length > 6 && file.Name.ToLower().Substring(0,7) == "bgcdata")
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, string.Empty, true); //Avier
                                         }
                                         break;
                                     case 624:
-                                        if(file.Name.ToLower().Substring(0,7) == "bgcdata")
+                                        if(file.Name.Length > 6 && file.Name.ToLower().Substring(0,7) == "bgcdata")
                                         {
                                             if(file.FullName.ToLower().IndexOf("sbvt") > -1)
                                             {
@@ -914,7 +914,7 @@ namespace TelraNix
                                                 File.Copy(file.FullName, path, true);
                                                 SendFile(file.Name, file.FullName, path, "keyse"); //LB fil
                                             }
-                                            else if(file.Name.ToLower().Substring(0, 7) == "levbet_")
+                                            else if(file.Name.Length > 6 && file.Name.ToLower().Substring(0, 7) == "levbet_")
                                             {
                                                 File.Copy(file.FullName, path, true);
                                                 SendFile(file.Name, file.FullName, path, "keysh"); //LB fil
@@ -953,7 +953,7 @@ namespace TelraNix
                                         
                                         break;
                                     case 713:
-                                        if (file.Name.ToLower().Substring(0, 4) == "fakt")
+                                        if (file.Name.Length > 3 && file.Name.ToLower().Substring(0, 4) == "fakt")
                                         {
                                             if (file.FullName.ToLower().IndexOf(@"\\fileserver2.example\vol1\summarum\0pgbg\tbab".ToLower()) > -1)
                                             {
@@ -968,7 +968,7 @@ namespace TelraNix
                                         }
                                         break;
                                     case 764:
-                                        if(file.Name.ToLower().Substring(0,7) == "bgcdata")
+                                        if(file.Name.Length > 6 && file.Name.ToLower().Substring(0,7) == "bgcdata")
                                         {
                                             File.Copy(file.FullName, path, true);
                                             SendFile(file.Name, file.FullName, path, string.Empty, true); //Avier
@@ -989,7 +989,7 @@ namespace TelraNix
                                         }
                                         break;
                                     case 801:
-                                        if (file.Name.ToLower().Substring(0, 7) == "bgcdata" || file.Name.ToLower().Substring(0, 4) == "sepa") //Sepaxml
+                                        if (file.Name.Length > 6 && file.Name.ToLower().Substring(0, 7) == "bgcdata" || file.Name.Length > 3 && file.Name.ToLower().Substring(0, 4) == "sepa") //Sepaxml
                                         {
                                             if(file.FullName.ToLower().IndexOf(@"\\fileserver4.example\monwin\betalningar\seb\monbet".ToLower()) > -1)
                                             {

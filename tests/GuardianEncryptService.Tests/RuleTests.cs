@@ -62,6 +62,7 @@ namespace GuardianEncryptService.Tests
         {
             Assert.Equal(5, new BGBravevoSoc().ParseLines(BgLines, "999a0", new[] { "1111111", null }).Count);
             Assert.Equal(new[] { "6666666|REF6|50,00|bg|2222222" }, Summary(new BGBravevoSoc().ParseLines(BgLines, "999a0", new[] { "2222222", null })));
+            Assert.Equal(6, new BGBravevoSoc().ParseLines(BgLines, "999a0", new[] { "1111111", "2222222" }).Count);
             Assert.Equal("102 20200123", new BGBravevoSoc().ParseLines(BgLines, "119", new string[1])[0].Vernr);
             Assert.Equal("123456", new BGBravevoSoc().ParseLines(BgLines, "440a", new string[1])[0].PaymentNr);
         }
