@@ -1390,8 +1390,6 @@ namespace TelraNix
                 StreamWriter streamWriterLorriLix = new StreamWriter(filePathLorriLix, false, Encoding.Default);
                 StreamWriter streamWriterCP = new StreamWriter(filePathCP, false, Encoding.Default);
 
-                Service1SoapClient s = new Service1SoapClient();
-
                 using (StreamReader streamReader = new StreamReader(filePath, Encoding.Default))
                 {
                     while ((line = streamReader.ReadLine()) != null)
@@ -1442,8 +1440,6 @@ namespace TelraNix
                 string filePathCT = Path.GetTempPath() + "B_" + fileName;
                 StreamWriter streamWriterSU = new StreamWriter(filePathSU, false, Encoding.Default);
                 StreamWriter streamWriterCT = new StreamWriter(filePathCT, false, Encoding.Default);
-
-                Service1SoapClient s = new Service1SoapClient();
 
                 bool found = true;
 
@@ -1510,8 +1506,6 @@ namespace TelraNix
 
                 StreamWriter streamWriterSU = new StreamWriter(filePathSU, false, Encoding.Default);
 
-                Service1SoapClient s = new Service1SoapClient();
-
                 using (StreamReader streamReader = new StreamReader(filePath, Encoding.Default))
                 {
                     bool mandatoryRow = false;
@@ -1572,8 +1566,8 @@ namespace TelraNix
                 string filePathSU = Path.GetTempPath() + fileName;
 
                 lines = File.ReadAllLines(filePath, Encoding.Default);
-                string[] messageDate = new string[12];
-                List<Payment> payments = new BGBravevoSoc().ParseLines(lines.ToList(), "999a0", messageDate);
+                string[] fromGiros = new string[12];
+                List<Payment> payments = new BGBravevoSoc().ParseLines(lines.ToList(), "999a0", fromGiros);
 
                 string line = "";
                 foreach (var payment in payments)
@@ -1581,7 +1575,7 @@ namespace TelraNix
                     line = line + payment.Date.ToString() + ";" + payment.PaymentNr.Trim() + ";" + _aes.Encrypt(payment.Giro, ConfigurationSettings.AppSettings["passPhrase"], "SALT_PLACEHOLDER", "SHA1", 2, "INIT_VECTOR_0000", 256) + ";" + payment.Amount.ToString() + "\r\n";
                 }
 
-                File.WriteAllText(Path.GetTempPath() + fileName, line, Encoding.Default);
+                File.WriteAllText(filePathSU, line, Encoding.Default);
                 SendFile(fileName, filePath, filePathSU, key);
             }
             catch (Exception ex)
@@ -1633,8 +1627,6 @@ namespace TelraNix
                 StreamWriter streamWriter = new StreamWriter(path, false, Encoding.Default);
                 string line;
 
-                Service1SoapClient s = new Service1SoapClient();
-
                 using (StreamReader streamReader = new StreamReader(filePath, Encoding.Default))
                 {
                     while ((line = streamReader.ReadLine()) != null)
@@ -1660,7 +1652,7 @@ namespace TelraNix
                             if(index > -1)
                             {
                                 amount1 = _aes.Encrypt(line.Substring(17, index - 17), ConfigurationSettings.AppSettings["passPhrase"], "SALT_PLACEHOLDER", "SHA1", 2, "INIT_VECTOR_0000", 256);
-                                line = rtl + amount1 + line.Substring(17 + (index - 17));
+                                line = rtl + amount1 + line.Substring(index);
                             } else
                             {
                                 amount1 = _aes.Encrypt(line.Substring(17), ConfigurationSettings.AppSettings["passPhrase"], "SALT_PLACEHOLDER", "SHA1", 2, "INIT_VECTOR_0000", 256);
@@ -1693,8 +1685,8 @@ namespace TelraNix
                 {
                     if (lines[i].Trim() != "")
                     {
-                        string[] sa1 = HelperClean.CleanFromCommas(lines[i]).Split(';');
-                        streamWriter.WriteLine(sa1[43] + ";" + sa1[5] + ";" + sa1[3] + ";" + HelperClean.RemoveDot(sa1[47]));
+                        string[] fields = HelperClean.CleanFromCommas(lines[i]).Split(';');
+                        streamWriter.WriteLine(fields[43] + ";" + fields[5] + ";" + fields[3] + ";" + HelperClean.RemoveDot(fields[47]));
                     }
                 }
                 streamWriter.Flush();
