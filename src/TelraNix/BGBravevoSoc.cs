@@ -378,7 +378,6 @@ namespace TelraNix
                             }
                             break;
                         case "5":            // Information om betalningen
-                            line.Substring(33, 10);
                             payment.GiroInfo = line.Substring(2, 6);
                             payment.PaymentNr = FormatPaymentNr(line.Substring(8, 25));
                             // A 5 line is a credit, so its amounts are negated; a 6 line keeps
@@ -422,8 +421,7 @@ namespace TelraNix
                     // Each added record is a shallow clone with a new id, so later 5 or 6 lines do
                     // not overwrite payments already added. The Warnings dictionary is still
                     // shared between the clones.
-                    Payment thePayment = new Payment();
-                    thePayment = payment.Clone();
+                    Payment thePayment = payment.Clone();
                     thePayment.UniqueId = Guid.NewGuid();
 
                     thePayment.Fromgiro = fromGiro;
